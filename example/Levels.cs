@@ -85,6 +85,7 @@ public static partial class Program
 		observer._observedWaterMeshes = Object.FindObjectsOfType<WaterMesh>();
 		observer._totalVolumeCurve = new AnimationCurve();
 		observer._totalInfluxCurve = new AnimationCurve();
+		Make("Triche", null, 0, 0, typeof(Cheater));
 
 		GameObject boat = Make("Bateau", null, BOAT_START_X, 0, typeof(Rigidbody), typeof(Collider));
 		boat.transform.eulerAngles = new Vector3(0, 90, 0);

@@ -18,10 +18,7 @@ public static partial class Program
 
 	public static void Main()
 	{
-		Host.AddLevel("Boot", () => new GameObject("Launcher").AddComponent<AnimationLauncher>());
-		Host.AddLevel("MenuConstruire", BuildConstruire);
-		Host.AddLevel("MenuCommandes", BuildCommandes);
-		Host.AddLevel("MenuEcluses3", BuildEcluses);
+		Register();
 		AutoBoat.OnAnimationFinished += OnAnimationFinished;
 		Host.Load(0);
 		while (!Host.Quitting && Application.loadedLevel == 0)
@@ -46,8 +43,17 @@ public static partial class Program
 		}
 	}
 
+	/// <summary>The levels in build order, as the engine's build settings list the scenes.</summary>
+	internal static void Register()
+	{
+		Host.AddLevel("Boot", () => new GameObject("Launcher").AddComponent<AnimationLauncher>());
+		Host.AddLevel("MenuConstruire", BuildConstruire);
+		Host.AddLevel("MenuCommandes", BuildCommandes);
+		Host.AddLevel("MenuEcluses3", BuildEcluses);
+	}
+
 	/// <summary>Plays one action; false when it cannot be done on this screen.</summary>
-	static bool Play(string[] words)
+	internal static bool Play(string[] words)
 	{
 		int number = 0;
 		ActualCommand command;
@@ -83,7 +89,7 @@ public static partial class Program
 	}
 
 	/// <summary>Lets the game run a little, and a running program until it ends or stops.</summary>
-	static void Settle()
+	internal static void Settle()
 	{
 		RunFor(0.2f);
 		for (float time = 0; time < LONGEST_WAIT && Object.FindObjectsOfType<CodeCommand>().Any(c => c.IsRunning); time += Host.FRAME_TIME)
@@ -99,7 +105,7 @@ public static partial class Program
 		_shown = screen;
 	}
 
-	static IEnumerable<string> Screen()
+	internal static IEnumerable<string> Screen()
 	{
 		if (CodeEditor.Instance)
 		{

@@ -30,6 +30,8 @@ namespace SkywardRay.FileBrowser
 		void Browse(string path, Action<string[]> onOutput, Action onClosed, string[] extensions, bool saving)
 		{
 			string folder = Directory.Exists(path) ? path : Path.GetDirectoryName(path);
+			if (string.IsNullOrEmpty(folder))
+				folder = Directory.GetCurrentDirectory();
 			Console.WriteLine(folder);
 			foreach (string entry in Directory.EnumerateFileSystemEntries(folder).OrderBy(e => e).Where(e => Offered(e, extensions)))
 				Console.WriteLine("  " + Path.GetFileName(entry));
