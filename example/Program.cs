@@ -25,6 +25,7 @@ public static partial class Program
 			Host.Frame();
 		if (Host.Quitting)
 			return;
+		Settle();
 		Console.WriteLine("Niveau : " + Host.LevelName);
 		if (Host.LevelName == "MenuEcluses3")
 			RunFor(LONGEST_WAIT);

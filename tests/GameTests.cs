@@ -28,6 +28,7 @@ public class GameTests
 	{
 		Application.LoadLevel(level);
 		Host.Frame();
+		Program.Settle();
 		return Do(actions);
 	}
 
