@@ -57,14 +57,16 @@ public static partial class Program
 	internal static bool Play(string[] words)
 	{
 		int number = 0;
+		float seconds;
 		ActualCommand command;
+		bool programming = CodeEditor.Instance;
 		switch (words[0])
 		{
 			case "add":
-				return words.Length > 1 && Enum.TryParse(words[1], out command) && (words.Length == 2 || int.TryParse(words[2], out number))
-					&& AddBlock(command, words.Length == 2 ? int.MaxValue : number);
+				return programming && words.Length > 1 && Enum.TryParse(words[1], out command)
+					&& (words.Length == 2 || int.TryParse(words[2], out number)) && AddBlock(command, words.Length == 2 ? int.MaxValue : number);
 			case "remove":
-				return words.Length > 1 && int.TryParse(words[1], out number) && number >= 1 && number <= CodeEditor.Instance.Commands.Count
+				return programming && words.Length > 1 && int.TryParse(words[1], out number) && number >= 1 && number <= CodeEditor.Instance.Commands.Count
 					&& DragBlock(CodeEditor.Instance.Commands[number - 1], Vector3.zero);
 			case "start":
 				return Click(FindButton("Démarrer"));
@@ -73,9 +75,11 @@ public static partial class Program
 			case "reset":
 				return Click(FindButton("Recommencer"));
 			case "ok":
-				return Click(AlertWindow.Instance.button);
+				return programming && Click(AlertWindow.Instance.button);
 			case "wait":
-				RunFor(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+				if (words.Length < 2 || !float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
+					return false;
+				RunFor(seconds);
 				return true;
 			case "drag":
 				return words.Length == 3 && DragPiece(words[1], words[2]);
@@ -139,6 +143,8 @@ public static partial class Program
 	static bool AddBlock(ActualCommand command, int place)
 	{
 		CodeCommand block = Object.FindObjectsOfType<CodeCommand>().FirstOrDefault(c => c._actualCommand == command && c.MyCommandState == CommandState.InBag);
+		if (!block || place < 1)
+			return false;
 		List<CodeCommand> program = CodeEditor.Instance.Commands;
 		Vector3 target = CodeEditor.Instance._codingPanel.position;
 		float spacing = CodeEditor.Instance._codingParent.GetComponent<VerticalLayoutGroup>().spacing;
@@ -146,7 +152,7 @@ public static partial class Program
 			target.y = program[place - 1].transform.position.y + spacing / 2;
 		else if (program.Count > 0)
 			target.y = program[program.Count - 1].transform.position.y - spacing / 2;
-		return block && place >= 1 && DragBlock(block, target);
+		return DragBlock(block, target);
 	}
 
 	/// <summary>Press on the block, move the mouse to the target, release: as the block's event

@@ -269,6 +269,7 @@ public class GameTests
 		File.WriteAllText(Path.Combine(folder, "plan.jpg"), "");
 		File.WriteAllText(Path.Combine(folder, "notes.txt"), "");
 		Directory.CreateDirectory(Path.Combine(folder, "Documents"));
+		string home = Environment.GetEnvironmentVariable("HOME");
 		Environment.SetEnvironmentVariable("HOME", folder);
 		new GameObject("Navigateur", typeof(BrowserController));
 		Host.Frame();
@@ -281,6 +282,7 @@ public class GameTests
 		Assert.Equal(Path.Combine(folder, "plan.jpg"), chosen.Single());
 		Console("copie\n", () => BrowserController.Save(paths => chosen = paths));
 		Assert.Equal(Path.Combine(folder, "copie.jpg"), chosen.Single());
+		Environment.SetEnvironmentVariable("HOME", home);
 	}
 
 	[Fact]
