@@ -71,8 +71,6 @@ namespace UnityEngine
 				AddComponent(type);
 		}
 
-		GameObject() { }
-
 		public bool activeSelf { get { return _active; } }
 		public bool activeInHierarchy { get { return _active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 		public void SetActive(bool value) { _active = value; }
