@@ -49,8 +49,7 @@ namespace UnityEngine
 			List<MonoBehaviour> woken = _waking;
 			_waking = null;
 			woken.ForEach(b => Send(b, "Awake"));
-			foreach (MonoBehaviour behaviour in Live())
-				Send(behaviour, "OnLevelWasLoaded", index);
+			Broadcast("OnLevelWasLoaded", index);
 		}
 
 		/// <summary>Awake comes at once, or once the level's objects are all built.</summary>
@@ -78,12 +77,10 @@ namespace UnityEngine
 			for (_fixedTimeLeft += Time.deltaTime; _fixedTimeLeft >= Time.fixedDeltaTime; _fixedTimeLeft -= Time.fixedDeltaTime)
 			{
 				Time.fixedTime += Time.fixedDeltaTime;
-				foreach (MonoBehaviour behaviour in Live())
-					Send(behaviour, "FixedUpdate");
+				Broadcast("FixedUpdate");
 				Physics.Step();
 			}
-			foreach (MonoBehaviour behaviour in Live())
-				Send(behaviour, "Update");
+			Broadcast("Update");
 			foreach (Routine routine in _routines.ToArray())
 			{
 				if (!routine.owner)
@@ -91,8 +88,7 @@ namespace UnityEngine
 				else if (routine.frame < _frame && Time.time >= routine.wakeTime)
 					Resume(routine);
 			}
-			foreach (MonoBehaviour behaviour in Live())
-				Send(behaviour, "LateUpdate");
+			Broadcast("LateUpdate");
 			Input.EndFrame();
 			if (_pendingLevel >= 0)
 				Load(_pendingLevel);
@@ -121,6 +117,12 @@ namespace UnityEngine
 		{
 			return GameObject._all.ToArray().SelectMany(g => g._components.ToArray()).OfType<MonoBehaviour>()
 				.Where(b => b && b.enabled && b.gameObject.activeInHierarchy);
+		}
+
+		static void Broadcast(string message, params object[] arguments)
+		{
+			foreach (MonoBehaviour behaviour in Live())
+				Send(behaviour, message, arguments);
 		}
 
 		internal static void Send(GameObject target, string message, params object[] arguments)
