@@ -111,10 +111,11 @@ public class BoatControl : Singleton<BoatControl>
 
 	private void Update()
 	{
-		// Engine force is added per rendered frame, not per physics step, and only below maxSpeed.
+		// Engine force is added per rendered frame, scaled by the frame's share of a physics step so
+		// thrust does not depend on the frame rate, and only below maxSpeed.
 		// The squared speed avoids a square root.
 		if (_rigidBody.velocity.sqrMagnitude < (maxSpeed*maxSpeed) && _fullSpeedAhead)
-			_rigidBody.AddForce(-movementMultiplier, 0, 0);
+			_rigidBody.AddForce(-movementMultiplier * Time.deltaTime / Time.fixedDeltaTime, 0, 0);
 	}
 
 	// Collision / Rencontre

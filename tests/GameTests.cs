@@ -103,6 +103,19 @@ public class GameTests
 	{
 		string output = Run(WINNING + "|start", "1");
 		Assert.Contains("> start\nGagné : ", output.Substring(output.IndexOf("Faire sortir le bateau\n")));
+
+		// The engine's thrust is the same whether a physics step lasts a frame or half of one.
+		var speeds = new List<float>();
+		foreach (float step in new[] { 0.02f, 0.01f })
+		{
+			Play("MenuCommandes");
+			Time.fixedDeltaTime = step;
+			BoatControl.Instance.FullSpeedAhead = true;
+			RunFor(0.5f);
+			Time.fixedDeltaTime = 0.02f;
+			speeds.Add(BoatControl.Instance.GetComponent<Rigidbody>().velocity.x);
+		}
+		Assert.Equal(speeds[0], speeds[1], 0.05);
 	}
 
 	[Fact]
