@@ -90,8 +90,7 @@ public class AutoBoat : MonoBehaviour
                     break;
                 case AnimationStep.ActionType.TeleportBoat:
                     // No mesh offset here: the pivot lands on the target.
-                    Vector3 newPos = step.associatedTarget.position;
-                    transform.position = newPos;
+                    transform.position = step.associatedTarget.position;
                     break;
                 case AnimationStep.ActionType.SetInactive:
                     gameObject.SetActive(false);

@@ -100,6 +100,6 @@ public class BuildingDragger : MonoBehaviour
         // Otherwise it returns to its first parent and position at scale 1.
         transform.SetParent(_originParent);
         transform.position = _originPos;
-        transform.localScale = Vector3.one * 1;
+        transform.localScale = Vector3.one;
     }
 }
