@@ -154,9 +154,9 @@ public class CodeCommand : MonoBehaviour {
 
 	public void DragEnd()
 	{
-		bool IsInsideCodePanel = CodeEditor.Instance.OnDropped(this);
+		bool isInsideCodePanel = CodeEditor.Instance.OnDropped(this);
 
-		if (IsInsideCodePanel)
+		if (isInsideCodePanel)
 		{
 			GetComponent<Shadow>().enabled = false;
 			GetComponent<RectTransform>().localScale = Vector2.one;

@@ -39,12 +39,12 @@ public class CodeEditor : SwissArmyKnife.Singleton<CodeEditor>
 			}
 
 			// The children that follow the code go back after the commands
-			foreach (Transform T in _childrenAfterCode)
+			foreach (Transform child in _childrenAfterCode)
 			{
 				// Detaching and reattaching puts the child last among its siblings, so the fixed
 				// trailing children end up after the commands.
-				T.SetParent(null);
-				T.SetParent(_codingParent);
+				child.SetParent(null);
+				child.SetParent(_codingParent);
 			}
 		}
 	}
@@ -121,12 +121,12 @@ public class CodeEditor : SwissArmyKnife.Singleton<CodeEditor>
 			
 			for (int iChild = 0; iChild < _childrenInRightOrder.Count; iChild++)
 			{
-				var ChildInRightOrder = _childrenInRightOrder[iChild];
+				var childInRightOrder = _childrenInRightOrder[iChild];
 					
-				if (ChildInRightOrder.parent == _codingParent)
+				if (childInRightOrder.parent == _codingParent)
 				{
-					ChildInRightOrder.SetParent(null);
-					ChildInRightOrder.SetParent(_codingParent);
+					childInRightOrder.SetParent(null);
+					childInRightOrder.SetParent(_codingParent);
 				}
 			}
 			
