@@ -106,14 +106,21 @@ public class GameTests
 
 		// The engine's thrust is the same whether a physics step lasts a frame or half of one.
 		var speeds = new List<float>();
-		foreach (float step in new[] { 0.02f, 0.01f })
+		float defaultStep = Time.fixedDeltaTime;
+		try
 		{
-			Play("MenuCommandes");
-			Time.fixedDeltaTime = step;
-			BoatControl.Instance.FullSpeedAhead = true;
-			RunFor(0.5f);
-			Time.fixedDeltaTime = 0.02f;
-			speeds.Add(BoatControl.Instance.GetComponent<Rigidbody>().velocity.x);
+			foreach (float step in new[] { Host.FRAME_TIME, Host.FRAME_TIME / 2 })
+			{
+				Play("MenuCommandes");
+				Time.fixedDeltaTime = step;
+				BoatControl.Instance.FullSpeedAhead = true;
+				RunFor(0.5f);
+				speeds.Add(BoatControl.Instance.GetComponent<Rigidbody>().velocity.x);
+			}
+		}
+		finally
+		{
+			Time.fixedDeltaTime = defaultStep;
 		}
 		Assert.Equal(speeds[0], speeds[1], 0.05);
 	}
